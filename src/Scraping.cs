@@ -111,10 +111,11 @@ namespace RalleLor
                     string HtmlStr = GetInnerStr(NodeCollection[0]).Replace("発走", "");
                     // The text is expected to read like "15:40/芝1600m(右)": str[0] becomes the
                     // start time and str[1] supplies both surface and distance. Text with no '/'
-                    // leaves str with one element, so str[1] throws.
+                    // sets only the start time and leaves surface and distance unchanged.
                     string[] str = HtmlStr.Split('/');
 
                     Info.StartTime.Data = str[0];
+                    if (str.Length < 2) { return true; }
                     if (str[1].Contains("芝"))
                     {
                         Info.TurfDirt.Data = "芝";

@@ -47,6 +47,19 @@ public class ScrapingTests
     }
 
     [Fact]
+    public void GetRaceInfo_LeavesCourseUnchangedWithoutSlash()
+    {
+        string FileName = Path.Combine(Path.GetTempPath(), "shutuba_noslash.html");
+        File.WriteAllText(FileName, "<div class=\"RaceList_NameBox\"><div class=\"RaceName\">未定</div><div class=\"RaceData01\">発走時刻未定</div></div>", System.Text.Encoding.GetEncoding("EUC-JP"));
+        RaceInfo Info = new RaceInfo();
+
+        Assert.True(Scraping.GetRaceInfo(Info, new Uri(FileName).AbsoluteUri, null));
+        Assert.Equal("未定", Info.RaceName.Data);
+        Assert.Equal("", Info.TurfDirt.Data);
+        Assert.Equal(0, Info.Distance.Data);
+    }
+
+    [Fact]
     public void GetHorseInfo_ReadsEveryRunner_AndEndsProgress()
     {
         List<HorseInfo> List = new List<HorseInfo>();
