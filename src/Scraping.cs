@@ -244,7 +244,7 @@ namespace RalleLor
             {
                 // The name keeps its internal spaces, unlike GetInnerStr, because only newlines
                 // are removed.
-                HtmlStr = NodeCollection[0].InnerText.ToString().Replace("\n", "");
+                HtmlStr = NodeCollection[0].InnerText.Replace("\n", "");
                 Info.Horse.Data = HtmlStr;
 
                 // The first child carrying a non-empty href is taken as the link; only direct
@@ -607,7 +607,7 @@ namespace RalleLor
                 return "";
             }
 
-            string HtmlStr = Node.InnerText.ToString();
+            string HtmlStr = Node.InnerText;
             HtmlStr = HtmlStr.Replace("\n", "");
             HtmlStr = HtmlStr.Replace(" ", "");
 
