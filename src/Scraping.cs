@@ -482,9 +482,9 @@ namespace RalleLor
                 blnDouble = double.TryParse(str, out douTemp);
                 int intTemp2;
                 string str2;
-                char[] seikisite1 = new char[] { '0', '1', '2', '3', '4', '5', '6', '7', '8', '9' };
-                char[] seikisite2 = new char[] { ' ', ':', '.', '0', '1', '2', '3', '4', '5', '6', '7', '8', '9' };
-                char[] seikisite3 = new char[] { ' ', '-', '0', '1', '2', '3', '4', '5', '6', '7', '8', '9' };
+                char[] digitChars = new char[] { '0', '1', '2', '3', '4', '5', '6', '7', '8', '9' };
+                char[] finishChars = new char[] { ' ', ':', '.', '0', '1', '2', '3', '4', '5', '6', '7', '8', '9' };
+                char[] positionChars = new char[] { ' ', '-', '0', '1', '2', '3', '4', '5', '6', '7', '8', '9' };
                 double douTemp2, douTemp3;
                 // i counts every td cell, empty ones included, so each case number is a fixed
                 // column position in the results table; an empty cell still advances i and leaves
@@ -494,7 +494,7 @@ namespace RalleLor
                     case 0: Temp.H_Date.Data = str; break;
 
                     // 競馬場取得では数字を削除
-                    case 1: str = Utility.RemoveChar(str, seikisite1); if (str != "") { Temp.H_Track.Data = str; } break;
+                    case 1: str = Utility.RemoveChar(str, digitChars); if (str != "") { Temp.H_Track.Data = str; } break;
 
                     case 2: Temp.H_Weather.Data = str; break;
                     case 3: if (blnInt) { Temp.H_RaceNum.Data = intTemp; } break;
@@ -530,7 +530,7 @@ namespace RalleLor
                     case 16: break;
 
                     // 数値[TEXT] 中 15:58 or 16:44 など
-                    case 17: if ("" == Utility.RemoveChar(str, seikisite2)) { Temp.H_Finish.Data = str; } break;
+                    case 17: if ("" == Utility.RemoveChar(str, finishChars)) { Temp.H_Finish.Data = str; } break;
 
                     // 着差[小数] または ハナ、ハナハナ、アタマ、クビ など
                     case 18: if (blnDouble) { Temp.H_Margin.Data = douTemp; } break;
@@ -538,7 +538,7 @@ namespace RalleLor
                     case 19: break;
 
                     // 通過[TEXT] -_-_- や 03-02-01-01または、前 など
-                    case 20: if ("" == Utility.RemoveChar(str, seikisite3)) { str = str.Replace("-", "_"); Temp.H_Position.Data = str; } break;
+                    case 20: if ("" == Utility.RemoveChar(str, positionChars)) { str = str.Replace("-", "_"); Temp.H_Position.Data = str; } break;
 
                     // A pace such as "35.2-36.1" fills both halves; values without exactly one '-'
                     // are ignored.
